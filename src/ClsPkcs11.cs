@@ -128,6 +128,7 @@ public class ClsPkcs11
     /// </summary>
     public const int CKR_DEVICE_ERROR         = 0x30;
     public const int CKR_USER_ALREADY_LOGGED_IN = 0x100;
+    public const int CKR_SIGNATURE_INVALID    = 0xC0;
     public const int CKR_TOKEN_NOT_PRESENT    = 834;   // Daca C_GetSlotList identifica un singur slot si apelul C_GetSlotList
                                                        // returneaza CKR_TOKEN_NOT_PRESENT, EPSCrypto.dll nu poate detecta token-ul ePass1000. 
                                                        // Acest cod de eroare va fi returnat in special in cazul CSP11. 
