@@ -42,6 +42,9 @@ namespace P11_Demo
             this.btnVerify = new System.Windows.Forms.Button();
             this.btnChangePin = new System.Windows.Forms.Button();
             this.btnDeleteKeys = new System.Windows.Forms.Button();
+            this.labelPfxPassword = new System.Windows.Forms.Label();
+            this.txtPfxPassword = new System.Windows.Forms.TextBox();
+            this.btnCheckPfx = new System.Windows.Forms.Button();
             this.txtLog = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
@@ -175,6 +178,33 @@ namespace P11_Demo
             this.btnDeleteKeys.UseVisualStyleBackColor = true;
             this.btnDeleteKeys.Click += new System.EventHandler(this.btnDeleteKeys_Click);
             // 
+            // labelPfxPassword
+            // 
+            this.labelPfxPassword.AutoSize = true;
+            this.labelPfxPassword.Location = new System.Drawing.Point(20, 530);
+            this.labelPfxPassword.Name = "labelPfxPassword";
+            this.labelPfxPassword.Size = new System.Drawing.Size(180, 17);
+            this.labelPfxPassword.TabIndex = 14;
+            this.labelPfxPassword.Text = "Пароль pfx";
+            // 
+            // txtPfxPassword
+            // 
+            this.txtPfxPassword.Location = new System.Drawing.Point(20, 550);
+            this.txtPfxPassword.Name = "txtPfxPassword";
+            this.txtPfxPassword.Size = new System.Drawing.Size(180, 22);
+            this.txtPfxPassword.TabIndex = 15;
+            this.txtPfxPassword.UseSystemPasswordChar = true;
+            // 
+            // btnCheckPfx
+            // 
+            this.btnCheckPfx.Location = new System.Drawing.Point(20, 580);
+            this.btnCheckPfx.Name = "btnCheckPfx";
+            this.btnCheckPfx.Size = new System.Drawing.Size(180, 36);
+            this.btnCheckPfx.TabIndex = 16;
+            this.btnCheckPfx.Text = "Проверить pfx";
+            this.btnCheckPfx.UseVisualStyleBackColor = true;
+            this.btnCheckPfx.Click += new System.EventHandler(this.btnCheckPfx_Click);
+            // 
             // txtLog
             // 
             this.txtLog.Location = new System.Drawing.Point(220, 20);
@@ -183,7 +213,7 @@ namespace P11_Demo
             this.txtLog.ReadOnly = true;
             this.txtLog.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.txtLog.Size = new System.Drawing.Size(560, 600);
-            this.txtLog.TabIndex = 14;
+            this.txtLog.TabIndex = 17;
             // 
             // Form1
             // 
@@ -204,6 +234,9 @@ namespace P11_Demo
             this.Controls.Add(this.btnVerify);
             this.Controls.Add(this.btnChangePin);
             this.Controls.Add(this.btnDeleteKeys);
+            this.Controls.Add(this.labelPfxPassword);
+            this.Controls.Add(this.txtPfxPassword);
+            this.Controls.Add(this.btnCheckPfx);
             this.Controls.Add(this.txtLog);
             this.Name = "Form1";
             this.Text = "P11 Demo";
@@ -229,6 +262,9 @@ namespace P11_Demo
         private System.Windows.Forms.Button btnVerify;
         private System.Windows.Forms.Button btnChangePin;
         private System.Windows.Forms.Button btnDeleteKeys;
+        private System.Windows.Forms.Label labelPfxPassword;
+        private System.Windows.Forms.TextBox txtPfxPassword;
+        private System.Windows.Forms.Button btnCheckPfx;
         private System.Windows.Forms.TextBox txtLog;
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
 
 namespace P11_Demo
 {
@@ -137,6 +138,26 @@ namespace P11_Demo
                 }
                 Log("Удалено ключей: " + keys.Count);
             });
+        }
+
+        private async void btnCheckPfx_Click(object sender, EventArgs e)
+        {
+            AppConfig.pfxPassword = txtPfxPassword.Text;
+            if (string.IsNullOrEmpty(AppConfig.pfxFile))
+            {
+                Log("Выберите файл сертификата pfx в «Настройки»");
+                return;
+            }
+            try
+            {
+                JObject result = await new ConsoleAppRunner().RunAsync<JObject>(AppConfig.sdkPath,
+                    "\"" + AppConfig.pfxFile + "\" \"" + AppConfig.pfxPassword + "\"");
+                Log(result?.ToString());
+            }
+            catch (Exception ex)
+            {
+                Log(ex.Message);
+            }
         }
 
         /// <summary>
