@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -29,7 +31,23 @@ namespace P11_Demo.Tests
             var form = new Form1();
             form.Show();
             Application.DoEvents();
+            // Set after the controls are made, which would put WinForms' own context in its place.
+            SynchronizationContext.SetSynchronizationContext(loop);
             return form;
+        }
+
+        static readonly LoopContext loop = new LoopContext();
+
+        /// <summary>
+        /// Stands for the message loop of Application.Run: what an awaiting handler posts to go on
+        /// with runs in Click's wait, on the thread that shows the form. (Mono's WinForms context
+        /// posts to the thread that first made a control, which an earlier test may have ended.)
+        /// </summary>
+        class LoopContext : SynchronizationContext
+        {
+            public readonly ConcurrentQueue<Action> Posted = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback callback, object state) => Posted.Enqueue(() => callback(state));
         }
 
         public static Control Find(Form form, string name) => form.Controls.Find(name, true)[0];
@@ -42,7 +60,11 @@ namespace P11_Demo.Tests
             int before = Log(form).Length;
             ((Button)Find(form, button)).PerformClick();
             var clock = Stopwatch.StartNew();
-            while (Log(form).Length == before && clock.ElapsedMilliseconds < 10000) Application.DoEvents();
+            while (Log(form).Length == before && clock.ElapsedMilliseconds < 10000)
+            {
+                Application.DoEvents();
+                if (loop.Posted.TryDequeue(out Action posted)) posted();
+            }
             return Log(form).Substring(before);
         }
     }
