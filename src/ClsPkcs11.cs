@@ -64,19 +64,19 @@ public class ClsPkcs11
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 16)]
         public string serialNumber;
         /// <summary>
-        /// These counters are 64-bit, so this struct is only correct where the driver's CK_ULONG is
-        /// 8 bytes. On a 4-byte CK_ULONG build every later field would be read at the wrong offset.
+        /// These counters are CK_ULONG, which is 4 bytes in this Windows driver, so they are 32-bit
+        /// here; a wider type would shift every later field to the wrong offset.
         /// </summary>
-        public Int64 flags;
-        public UInt64 ulMaxSessionCount;    
-        public UInt64 ulSessionCount;       
-        public UInt64 ulMaxRwSessionCount;  
-        public UInt64 ulMaxPinLen;          
-        public UInt64 ulMinPinLen;          
-        public UInt64 ulTotalPublicMemory;  
-        public UInt64 ulFreePublicMemory;   
-        public UInt64 ulTotalPrivateMemory; 
-        public UInt64 ulFreePrivateMemory;  
+        public UInt32 flags;
+        public UInt32 ulMaxSessionCount;    
+        public UInt32 ulSessionCount;       
+        public UInt32 ulMaxRwSessionCount;  
+        public UInt32 ulMaxPinLen;          
+        public UInt32 ulMinPinLen;          
+        public UInt32 ulTotalPublicMemory;  
+        public UInt32 ulFreePublicMemory;   
+        public UInt32 ulTotalPrivateMemory; 
+        public UInt32 ulFreePrivateMemory;  
         public CK_VERSION hardwareVersion;
         public CK_VERSION firmwareVersion;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 16)]
@@ -129,7 +129,7 @@ public class ClsPkcs11
     public const int CKR_DEVICE_ERROR         = 0x30;
     public const int CKR_USER_ALREADY_LOGGED_IN = 0x100;
     public const int CKR_SIGNATURE_INVALID    = 0xC0;
-    public const int CKR_TOKEN_NOT_PRESENT    = 834;   // Daca C_GetSlotList identifica un singur slot si apelul C_GetSlotList
+    public const int CKR_TOKEN_NOT_PRESENT    = 0xE0;   // Daca C_GetSlotList identifica un singur slot si apelul C_GetSlotList
                                                        // returneaza CKR_TOKEN_NOT_PRESENT, EPSCrypto.dll nu poate detecta token-ul ePass1000. 
                                                        // Acest cod de eroare va fi returnat in special in cazul CSP11. 
                                                        // Pentru a evita aceasta situatie, se recomanda folosirea CSP API VPN_DEVICE_ID_INDEX.
@@ -322,7 +322,7 @@ public class ClsPkcs11
     //pSignature: CK_BYTE_PTR
     //ulSignatureLen: CK_ULONG
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_Verify(UInt32 hSession, string pData, UInt32 ulDataLen, byte[] pSignature, UInt32 ulSignatureLen);
+    public static extern int C_Verify(UInt32 hSession, byte[] pData, UInt32 ulDataLen, byte[] pSignature, UInt32 ulSignatureLen);
     //SetPIN - geseste valoarea pin-ul curent cu cel nou, nu presupune o logare anterioara inseamna ca pinul curent este pinul de default
     //C_SetPIN: seteaza valoarea pin-ul curent cu cel nou
     //hSession:   CK_SESSION_HANDLE
@@ -362,12 +362,13 @@ public class ClsPkcs11
 
 
     //Object management functions
+    //C_SetAttributeValue: modifica valorile atributelor unui obiect
     //hSession:       CK_SESSION_HANDLE
-    //phObject:       CK_OBJECT_HANDLE_PTR
+    //phObject:       CK_OBJECT_HANDLE
     //pTemplate:      CK_ATTRIBUTE_PTR
     //ulCount:        CK_ULONG
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_CloseSession(UInt32 hSession, UInt32 phObject, CK_ATTRIBUTE[] pTemplate, UInt32 ulCount);
+    public static extern int C_SetAttributeValue(UInt32 hSession, UInt32 phObject, CK_ATTRIBUTE[] pTemplate, UInt32 ulCount);
     //C_DesrtoyObject: distrug obiectul
     //hSession:  CK_SESSION_HANDLE
     //hObject:  CK_OBJECT_HANDLE

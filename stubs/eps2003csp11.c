@@ -1,9 +1,10 @@
 /*
  * Stand-in for the USB token's PKCS#11 driver eps2003csp11.dll, which can't be had here; it is
  * not that driver. It keeps one slot with one always-present token in memory for the life of the
- * process (user PIN, who is logged in, objects), and exports exactly the entry points that
- * src/ClsPkcs11.cs declares, with that file's layouts: packed structs, 32-bit slot, session and
- * object handles and attribute fields, 64-bit mechanism fields. OpenSSL's libcrypto does the RSA
+ * process (user PIN, who is logged in, objects), and exports the entry points that src/ClsPkcs11.cs
+ * declares (all but C_SetAttributeValue, which nothing calls) with that file's layouts: packed structs,
+ * 32-bit slot, session and object handles, attribute fields and token info counters (the Windows
+ * driver's 4-byte CK_ULONG), 64-bit mechanism fields. OpenSSL's libcrypto does the RSA
  * work. Build: gcc -shared -fPIC -o libeps2003csp11.so eps2003csp11.c -lcrypto
  */
 #include <stdint.h>
@@ -57,8 +58,7 @@
 typedef struct { uint8_t major, minor; } version_t;
 typedef struct {
     char label[32], manufacturerID[32], model[16], serialNumber[16];
-    int64_t flags;
-    uint64_t maxSessionCount, sessionCount, maxRwSessionCount, maxPinLen, minPinLen,
+    uint32_t flags, maxSessionCount, sessionCount, maxRwSessionCount, maxPinLen, minPinLen,
              totalPublicMemory, freePublicMemory, totalPrivateMemory, freePrivateMemory;
     version_t hardwareVersion, firmwareVersion;
     char utcTime[16];

@@ -37,15 +37,16 @@ namespace P11_Demo
             Task<string> stdoutTask = process.StandardOutput.ReadToEndAsync();
             Task<string> stderrTask = process.StandardError.ReadToEndAsync();
 
-            // The process object is not disposed on any path, including this timeout path.
             if (!process.WaitForExit(timeoutMs))
             {
                 try { process.Kill(); } catch { /* ignore */ }
+                process.Dispose();
                 throw new TimeoutException($"{exePath} timeout");
             }
 
             string stdout = await stdoutTask;
             string stderr = await stderrTask;
+            process.Dispose();
             // The tool may report through stderr only, so stderr is parsed when stdout is blank.
             // If both are empty, the result is default(T) rather than an exception.
             string json = string.IsNullOrWhiteSpace(stdout) ? stderr : stdout;

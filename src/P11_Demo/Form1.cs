@@ -108,7 +108,8 @@ namespace P11_Demo
                 if (key == null) return;
                 var mechanism = new ClsPkcs11.CK_MECHANISM { mechanism = ClsPkcs11.CKM_SHA256_RSA_PKCS };
                 Check("C_VerifyInit", ClsPkcs11.C_VerifyInit(session, ref mechanism, key.Value));
-                int rv = ClsPkcs11.C_Verify(session, txtData.Text, (uint)Encoding.Default.GetByteCount(txtData.Text), signature, (uint)signature.Length);
+                byte[] data = Encoding.Default.GetBytes(txtData.Text);
+                int rv = ClsPkcs11.C_Verify(session, data, (uint)data.Length, signature, (uint)signature.Length);
                 if (rv != ClsPkcs11.CKR_SIGNATURE_INVALID) Check("C_Verify", rv);
                 Log(rv == ClsPkcs11.CKR_OK ? "Подпись действительна" : "Подпись недействительна");
             });

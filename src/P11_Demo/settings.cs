@@ -29,10 +29,9 @@ namespace P11_Demo
         private void btnCertificate_Click(object sender, EventArgs e)
         {
            
-            openFileDialogForm.ShowDialog();
-
-            // An empty name means nothing was picked, so the current path is kept.
-            if (openFileDialogForm.FileName != "")
+            // Only OK means a file was picked; on Cancel the dialog still holds the earlier pick, so
+            // the current path is kept.
+            if (openFileDialogForm.ShowDialog() == DialogResult.OK)
             {
                 txtCertificateFile.Text = openFileDialogForm.FileName;
             }

@@ -49,6 +49,7 @@ namespace P11_Demo.Tests
             using (var form = ShowWithPin(Pin))
             {
                 TestUI.Click(form, "btnGenerateKeys");
+                // Under the tests' C locale these bytes are not UTF-8: sign and verify must pass the same.
                 TestUI.Find(form, "txtData").Text = "данные";
                 Assert.Contains("Подпись: ", TestUI.Click(form, "btnSign"));
                 Assert.Contains("Подпись действительна", TestUI.Click(form, "btnVerify"));
