@@ -289,7 +289,7 @@ public class ClsPkcs11
     //pulPuivateKeyAttributeCount: CK_ULONG
     //phPublicKey:  CK_OBJECT_HANDLE_PTR
     //phPrivateKey: CK_OBJECT_HANDLE_PTR
-    [System.Runtime.InteropServices.DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
     public static extern int C_GenerateKeyPair(UInt32 hSession, ref CK_MECHANISM pMechanism, [In, Out] CK_ATTRIBUTE[] pPublicKeyTemplate, UInt32 ulPublicKeyAttributeCount, [In, Out] CK_ATTRIBUTE[] pPrivateKeyTemplate, UInt32 ulPrivateKeyAttributeCount, ref UInt32 phPublicKey, ref UInt32 phPrivateKey);
 
     //Signing and MACing
