@@ -274,10 +274,10 @@ public class ClsPkcs11
     public static extern int C_Logout(UInt32 hSession);
     //C_GetTokenInfo: obtine informatii despre tioken-ul din slotul slotID.
     //Returns: CKR_TOKEN_NOT_PRESENT Token-ul pentru slot nu este prezent.
-    //hSlotID:   CK_SLOT_ID
+    //slotID:    CK_SLOT_ID
     //pInfo:     CK_TOKEN_INFO
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_GetTokenInfo(int sSlotID, ref CK_TOKEN_INFO pInfo);
+    public static extern int C_GetTokenInfo(int slotID, ref CK_TOKEN_INFO pInfo);
 
     //Key management:
     //C_GenerateKeyPair:
@@ -296,9 +296,9 @@ public class ClsPkcs11
     //C_SignInit:
     //hSession:   CK_SESSION_HANDLE
     //pMechanism:  CK_MECHANISM_PTR
-    //phPrivateKey: CK_OBJECT_HANDLE
+    //hKey: CK_OBJECT_HANDLE
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_SignInit(UInt32 hSession, ref CK_MECHANISM pMechanism,  UInt32 phPrivateKey);
+    public static extern int C_SignInit(UInt32 hSession, ref CK_MECHANISM pMechanism,  UInt32 hKey);
     //C_Sign: semnarea unor date :
     //hSession:  CK_SESSION_HANDLE
     //pData:  CK_BYTE_PTR
@@ -314,7 +314,7 @@ public class ClsPkcs11
     //pMechanism:   CK_MECHANISM_PTR
     //hKey:          CK_OBJECT_HANDLE
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_VerifyInit(UInt32 hSession, ref CK_MECHANISM pMechanism, UInt32 phKey);
+    public static extern int C_VerifyInit(UInt32 hSession, ref CK_MECHANISM pMechanism, UInt32 hKey);
     //C_Verify: verifyc datele
     //hSession  CK_SESSION_HANDLE
     //pData:    CK_BYTE_PTR
@@ -354,21 +354,21 @@ public class ClsPkcs11
     public static extern int C_FindObjectsFinal(UInt32 hSession);
     //C_GetAtributeValue: obtine valoarea atributului selectat pentru un anumit obiect
     // hSession:
-    // phObject:   CK_OBJECT_HANDLE
+    // hObject:    CK_OBJECT_HANDLE
     // pTemplate:  CK_ATTRIBUTE_PTR
     // ulCount:
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_GetAttributeValue(UInt32 hSession, UInt32 phObject, CK_ATTRIBUTE[] pTemplate, UInt32 ulCount);
+    public static extern int C_GetAttributeValue(UInt32 hSession, UInt32 hObject, CK_ATTRIBUTE[] pTemplate, UInt32 ulCount);
 
 
     //Object management functions
     //C_SetAttributeValue: modifica valorile atributelor unui obiect
     //hSession:       CK_SESSION_HANDLE
-    //phObject:       CK_OBJECT_HANDLE
+    //hObject:        CK_OBJECT_HANDLE
     //pTemplate:      CK_ATTRIBUTE_PTR
     //ulCount:        CK_ULONG
     [DllImport(dllName, CallingConvention = CallingConvention.Cdecl)]
-    public static extern int C_SetAttributeValue(UInt32 hSession, UInt32 phObject, CK_ATTRIBUTE[] pTemplate, UInt32 ulCount);
+    public static extern int C_SetAttributeValue(UInt32 hSession, UInt32 hObject, CK_ATTRIBUTE[] pTemplate, UInt32 ulCount);
     //C_DesrtoyObject: distrug obiectul
     //hSession:  CK_SESSION_HANDLE
     //hObject:  CK_OBJECT_HANDLE
